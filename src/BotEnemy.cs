@@ -92,6 +92,7 @@ public class BotEnemy : MonoBehaviour {
 
     void Awake() {
         col = GetComponent<Collider>();
+        obstaclePosition = GetComponent<ObstaclePosition>();
         col.isTrigger = true;
 
         anim = GetComponent<Animator>();
@@ -454,12 +455,10 @@ public class BotEnemy : MonoBehaviour {
             gameObject.transform.position = transform.position + Vector3.back * 0.5f;
             gameObject.transform.rotation = Quaternion.identity;
 
+            gameObject.GetComponentInChildren<Gold>(true).amount = goldDropAmount;
 
             gameObject.SetActive(true);
 
-            // The amount is set after SetActive, so Gold.OnEnable still sees the old amount when
-            // it decides whether to count total cash.
-            gameObject.GetComponentInChildren<Gold>().amount = goldDropAmount;
             gameObject.transform.localScale = new Vector3(1.2f, 1.2f, 1.2f);
         }
 

@@ -485,6 +485,7 @@ public class PlayerData : MonoBehaviour
 	public void ProcessDataFromCloud(byte[] gameData) {
 		try {
 			data = GetPlayerData(gameData);
+			playerDataHelper.ReassignData(data);
 		}
 		catch (Exception ex) {
 			Debug.Log("Error while loading saved game: " + ex.ToString());

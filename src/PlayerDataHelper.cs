@@ -200,12 +200,12 @@ public class PlayerDataHelper
         int lvl10d = lvl10i.levelDifficulty;
         int newHorse = 0;
         
-        if (lvl10d > 1)
-            newHorse = 3;
+        if (lvl10d > 3)
+            newHorse = 1;
         else if(lvl10d > 2)
             newHorse = 2;
-        else if(lvl10d > 3)
-            newHorse = 1;
+        else if(lvl10d > 1)
+            newHorse = 3;
         
         SetVariable("HorseShoeLevel", newHorse);
     }
@@ -1637,7 +1637,7 @@ public class PlayerDataHelper
         {
             if (data.weapons[i].unlocked && data.weapons[i].level == 5)
             {                
-                if (GetGameData.weaponInfo[i].weaponType == WeaponType.WEAPON_REVOLVER)
+                if (GetGameData.weaponInfo[i].weaponType == WeaponType.WEAPON_PISTOL)
                     ++count_pistolt;
 
                 if (GetGameData.weaponInfo[i].weaponType == WeaponType.WEAPON_SHOTGUN)
@@ -1682,7 +1682,7 @@ public class PlayerDataHelper
         {
             if (data.weapons[i].unlocked == true)
             {
-                if (GetGameData.weaponInfo[i].weaponType == WeaponType.WEAPON_REVOLVER)
+                if (GetGameData.weaponInfo[i].weaponType == WeaponType.WEAPON_PISTOL)
                     ++count_pistolt;
 
                 if (GetGameData.weaponInfo[i].weaponType == WeaponType.WEAPON_SHOTGUN)

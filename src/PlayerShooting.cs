@@ -130,7 +130,7 @@ public class PlayerShooting : MonoBehaviour
                 // Any shot cancels a reload in progress, so its timer starts over.
                 reloading = false;
                 reloadTimer = 0f;
-                if(!GameController.instance.BossFight)
+                if(!GameController.instance.BossFightActive)
                     PlayerDataHelper.instance.GroupAchievSet(AchievementController.NOSHOOTING_RUN, 0);
 
                 Vector3 bulletPos = new Vector3(Random.Range(0f, 0.1f), Random.Range(0f, 0.1f), 0);
