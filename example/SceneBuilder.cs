@@ -87,7 +87,10 @@ public static class SceneBuilder
 	{
 		GameObject go = new GameObject(name);
 		if (parent != null)
+		{
 			go.transform.SetParent(parent);
+			go.transform.localPosition = Vector3.zero; // at its parent's origin, as a scene places a child
+		}
 		if (!active)
 			go.SetActive(false);
 		return go;
@@ -190,7 +193,7 @@ public static class SceneBuilder
 
 		GameObject cashSound = Prefab("CashSound");
 		cashSound.AddComponent<ParticleSystem>();
-		cashSound.AddComponent<AudioSource>();
+		cashSound.AddComponent<AudioSource>().clip = new AudioClip();
 		cashSound.AddComponent<ParticleActivator>();
 
 		GameObject explosion = scene.explosionPrefab = Prefab("Explosion");
@@ -242,6 +245,7 @@ public static class SceneBuilder
 		{
 			mount.itemPrefab = Prefab(mount.name);
 			mount.itemPrefab.AddComponent<Animator>();
+			mount.itemPrefab.AddComponent<PauseAnimationParticle>();
 		}
 		foreach (var character in gameData.playersInfo)
 			foreach (var skin in character.skins)
@@ -325,7 +329,7 @@ public static class SceneBuilder
 		UIController ui = hud.AddComponent<UIController>();
 		ui.goldText = Label("Gold", hud.transform);
 		ui.crystalsText = Label("Crystals", hud.transform);
-		ui.distanceText = Label("Distance", hud.transform);
+		ui.distanceText = Label("Distance", hud.transform, "0");
 		ui.ammoText = Label("Ammo", hud.transform);
 		ui.ammoText.gameObject.AddComponent<RectTransform>();
 		ui.shootSlider = Sld("ShootSlider", hud.transform, false);
@@ -587,7 +591,8 @@ public static class SceneBuilder
 		boss.transform.position = position;
 		Box(boss, new Vector3(3f, 3f, 1f), Vector3.up * 1.5f, true);
 		Sounds(boss, typeof(RandomizedSound));
-		boss.AddComponent<Boss>();
+		// a health the pistol can shoot down while the player runs up to the boss
+		boss.AddComponent<Boss>().maxHealth = 30;
 		return boss;
 	}
 
@@ -626,6 +631,7 @@ public static class SceneBuilder
 		MenuRewardsManager rewardsManager = rewards.AddComponent<MenuRewardsManager>();
 		rewardsManager.dailyRewardButton = Btn("DailyReward", rewards.transform, rewardsManager.GetDailyReward);
 		rewardsManager.dailyRewardButton.gameObject.AddComponent<UIPulsate>().enabled = false;
+		rewardsManager.dailyRewardButton.interactable = false; // the rewards manager enables it when a chest is due
 		rewardsManager.dailyRewardText = Label("DailyRewardTime", rewards.transform);
 		rewardsManager.adsRewardButton = Btn("AdChest", rewards.transform, rewardsManager.ShowAd).gameObject;
 		rewards.SetActive(true);
@@ -730,9 +736,9 @@ public static class SceneBuilder
 		list.AddComponent<UIElementDisabler>();
 		list.SetActive(true);
 
-		// sound settings
-		GameObject settings = Node("Mixer", panels[6].transform, false);
-		MixLevels mix = settings.AddComponent<MixLevels>();
+		// sound settings: controls on the settings panel, the mixer on an object that is on from the start
+		GameObject settings = Node("SoundSettings", panels[6].transform);
+		MixLevels mix = Node("Mixer", menu.transform, false).AddComponent<MixLevels>();
 		mix.masterMixer = new AudioMixer();
 		mix.sfxVol = Sld("SFX", settings.transform);
 		mix.musicVol = Sld("Music", settings.transform);
@@ -744,7 +750,7 @@ public static class SceneBuilder
 		mix.mute.onValueChanged.AddListener(mix.ToogleSound);
 		Toggle reverb = Node("Reverb", settings.transform).AddComponent<Toggle>();
 		reverb.onValueChanged.AddListener(mix.SetReverb);
-		settings.SetActive(true);
+		mix.gameObject.SetActive(true);
 
 		menu.SetActive(true);
 		return panels;

@@ -61,7 +61,10 @@ public class AchievementController : MonoBehaviour
     public void ShowCompleted(string name)
     {
         GameObject notice = Instantiate(noticePrefab);
+        // Keeps its place inside the parent (off screen, above it), as a UI child does.
+        Vector3 place = notice.transform.localPosition;
         notice.transform.SetParent(noticeParent);
+        notice.transform.localPosition = place;
         notice.GetComponent<UIAchievementCompleted>().SetAchievementText(name);
     }
 }

@@ -52,6 +52,7 @@ public class CameraFollow : MonoBehaviour
 	private void ResetPosition()
 	{
 		transform.position = new Vector3(0f, cameraY, -cameraZ);
+		realCamPosition = transform.position;
 	}
 
 	// Update is called once per frame

@@ -514,6 +514,8 @@ public class PlayerController : MonoBehaviour {
             horseshoeButton.interactable = false;
             horseshoeButton.gameObject.SetActive(false);
         }
+        else
+            horseshoeButton.gameObject.SetActive(true);
 		TempInvincibleOff ();
 
 		// Each bonus is only undone when its flag is set, so the multipliers always return to

@@ -308,7 +308,7 @@ public class PlayerData : MonoBehaviour
 			if (!playerPresentInStorage) {
 				save.players.Insert(i, new PlayerSkin(gameDataScriptableObject.playersInfo[i].name));
 				for (int k = 0; k < gameDataScriptableObject.playersInfo[i].skins.Count; k++) {
-					save.players[save.players.Count-1].skins.Add (new SkinSave(gameDataScriptableObject.playersInfo[i].skins[k].name, 
+					save.players[i].skins.Add (new SkinSave(gameDataScriptableObject.playersInfo[i].skins[k].name, 
 						gameDataScriptableObject.playersInfo[i].skins[k].unlockedByDefault));
 				}
 			}
@@ -507,6 +507,7 @@ public class PlayerData : MonoBehaviour
 				catch (Exception ex)
 				{
 					Debug.LogWarning("Save corrupt! " + ex.ToString());
+					UpdateData(data);
 				}
 			}
 		}

@@ -778,6 +778,7 @@ public class PlayerMovement : MonoBehaviour
             anim.SetTrigger("HitLeft");
         
         position = oldPosition;
+        origin.x = destination.x;
         destination.x = position * MoveScale;
         // The timer is mirrored so the return takes as long as the switch had already run. For
         // example, 0.05 s into a 0.15 s move, the timer becomes 0.10 and 0.05 s remain.
