@@ -8,6 +8,8 @@ public class Boss : MonoBehaviour {
 	public int health;
 
 	private RandomizedSound bossSounds;
+	// How far ahead of the player the boss keeps during the fight.
+	private float lead;
 
 	void Awake(){
 		bossSounds = GetComponent<RandomizedSound>();
@@ -20,6 +22,16 @@ public class Boss : MonoBehaviour {
 		health = Mathf.RoundToInt(maxHealth * GameController.instance.LevelHPMultiplier);
 		GameController.instance.BossFightActive = true;
 		bossSounds.PlayRandom(RandomizedSound.BOSS_START);
+		lead = transform.position.z - PlayerController.instance.transform.position.z;
+	}
+
+	// The boss runs ahead of the player until it is beaten, so the fight can't be run past.
+	void Update(){
+		if (GameController.instance.gameState != GameState.STATE_PLAYING)
+			return;
+		Vector3 position = transform.position;
+		position.z = PlayerController.instance.transform.position.z + lead;
+		transform.position = position;
 	}
 
 	public void TakeDamage(int amount){

@@ -123,8 +123,6 @@ namespace UnityEngine
             if (c.lastActive) { c.lastActive = false; c.OnActiveChanged(false); }
         }
 
-        internal static void DestroyLater(Object obj, float t) => invokes.Add(new InvokeEntry { target = obj, method = null, at = Time.timeAsDouble + t, repeat = -1 });
-
         internal static void AddInvoke(MonoBehaviour mb, string method, float time, float repeat)
         {
             if (Messages.Find(mb.GetType(), method) == null) { Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + method + " couldn't be called."); return; }
@@ -193,7 +191,6 @@ namespace UnityEngine
             {
                 if (!invokes.Contains(e) || e.at > Time.timeAsDouble + 1e-5) continue;
                 if (Object.IsNull(e.target)) { invokes.Remove(e); continue; }
-                if (e.method == null) { invokes.Remove(e); Destroy(e.target); continue; }
                 if (e.repeat > 0) e.at += e.repeat; else invokes.Remove(e);
                 Messages.Send(e.target, e.method);
             }
@@ -283,7 +280,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
-        public static float time => (float)timeAsDouble;
         internal static double timeAsDouble => inFixedStep ? fixedTimeD : frameTimeD;
         public static int frameCount { get; internal set; }
         internal static void ResetClock()
@@ -293,11 +289,10 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended = 3 }
 
     public struct Touch
     {
-        public Touch(int fingerId, Vector2 position, TouchPhase phase) { this.fingerId = fingerId; this.position = position; this.phase = phase; }
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
@@ -325,7 +320,7 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning = 2, Log, Exception }
 
     public static class Debug
     {
@@ -360,10 +355,8 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly string content;
-        public TextAsset() : this("") { }
         public TextAsset(string text) { content = text ?? ""; }
         public string text => content;
-        public override string ToString() => content;
     }
 
     // Only text assets exist: <program folder>/Resources/<path>.json or .txt (the data files shipped
@@ -424,12 +417,6 @@ namespace UnityEngine
                 public override T Read(ref Utf8JsonReader r, Type t, JsonSerializerOptions o) { r.Skip(); return null; }
                 public override void Write(Utf8JsonWriter w, T v, JsonSerializerOptions o) => w.WriteNullValue();
             }
-        }
-
-        public static T FromJson<T>(string json)
-        {
-            if (typeof(Object).IsAssignableFrom(typeof(T))) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + typeof(T).Name + ".'");
-            return string.IsNullOrEmpty(json) ? default : JsonSerializer.Deserialize<T>(json, options);
         }
 
         // Fields named in the JSON are replaced; the others keep their values.

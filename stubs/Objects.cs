@@ -42,8 +42,6 @@ namespace UnityEngine
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
         public static void Destroy(Object obj) => World.Destroy(obj);
-        // A delayed destroy runs in the frame loop once the (scaled) time has passed.
-        public static void Destroy(Object obj, float t) { if (t <= 0) World.Destroy(obj); else World.DestroyLater(obj, t); }
         // The stand-in's one scene is never unloaded, so every root object already outlives it; as in
         // Unity, only root objects qualify.
         public static void DontDestroyOnLoad(Object target)
@@ -76,7 +74,6 @@ namespace UnityEngine
         }
 
         public Transform transform => tr;
-        public GameObject gameObject => this;
         public string tag { get => tagValue; set => tagValue = value ?? "Untagged"; }
         public int layer { get; set; }
         public bool activeSelf => activeFlag;
@@ -198,7 +195,6 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool awoken, onEnabled, started;
 
-        public void Invoke(string methodName, float time) => World.AddInvoke(this, methodName, time, -1);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => World.AddInvoke(this, methodName, time, repeatRate);
 
         public Coroutine StartCoroutine(IEnumerator routine) => World.StartCoroutine(this, routine);
@@ -258,7 +254,6 @@ namespace UnityEngine
         }
         public Vector3 lossyScale => parentT == null ? localScl : Vector3.Scale(parentT.lossyScale, localScl);
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
         public Vector3 forward => rotation * Vector3.forward;
 
         public Matrix4x4 localToWorldMatrix
@@ -277,7 +272,6 @@ namespace UnityEngine
 
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public Transform root => parentT == null ? this : parentT.root;
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
     }
 
@@ -562,14 +556,8 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    // The stand-in has one scene: the live objects the start built. No scene is ever loaded.
+    // The game's scripts import this namespace but use nothing from it; Scene keeps it in the assembly.
     public struct Scene
     {
-        public GameObject[] GetRootGameObjects() => World.LiveObjects().Where(g => g.transform.parent == null).ToArray();
-    }
-
-    public static class SceneManager
-    {
-        public static Scene GetActiveScene() => new Scene();
     }
 }

@@ -8,9 +8,9 @@ using System.Linq;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-    public enum LightProbeUsage { Off = 0, BlendProbes = 1, UseProxyVolume = 4, CustomProvided = 8 }
-    public enum ReflectionProbeUsage { Off, BlendProbes, BlendProbesAndSkybox, Simple }
+    public enum ShadowCastingMode { Off, On }
+    public enum LightProbeUsage { Off = 0, BlendProbes = 1 }
+    public enum ReflectionProbeUsage { Off, BlendProbes }
 }
 
 namespace UnityEngine.Audio
@@ -51,7 +51,6 @@ namespace UnityEngine
         public Material(Material source) { shader = source.shader; name = source.name; CopyPropertiesFrom(source); }
         internal Material() { }
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0f;
         public void CopyPropertiesFrom(Material m) { floats = new Dictionary<string, float>(m.floats); }
     }
 
@@ -96,11 +95,9 @@ namespace UnityEngine
         Vector3[] verts = new Vector3[0];
         List<int[]> subMeshes = new List<int[]> { new int[0] };
         public Vector3[] vertices { get => (Vector3[])verts.Clone(); set => verts = (Vector3[])(value ?? new Vector3[0]).Clone(); }
-        public int vertexCount => verts.Length;
         public int[] triangles { get => subMeshes.SelectMany(s => s).ToArray(); set => subMeshes = new List<int[]> { (int[])(value ?? new int[0]).Clone() }; }
         public int subMeshCount => subMeshes.Count;
         public int[] GetTriangles(int submesh) => (int[])subMeshes[submesh].Clone();
-        public void SetTriangles(int[] tris, int submesh) { while (subMeshes.Count <= submesh) subMeshes.Add(new int[0]); subMeshes[submesh] = (int[])tris.Clone(); }
     }
 
     public class MeshFilter : Component
@@ -125,11 +122,10 @@ namespace UnityEngine
     {
         internal string state;
         public float normalizedTime { get; internal set; }
-        public bool IsName(string name) => state == name || (state != null && state.EndsWith("." + name));
     }
 
-    // Keeps parameters, speed and the state last played; nothing is animated. Triggers stay set until
-    // ResetTrigger (no state machine consumes them); GetTrigger is the stand-in's way to read one.
+    // Keeps parameters, speed and the state last played; nothing is animated. Triggers stay set (no
+    // state machine consumes them); GetTrigger is the stand-in's way to read one.
     public class Animator : Behaviour
     {
         [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
@@ -142,7 +138,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
         public void SetTrigger(string name) => parameters["trigger:" + name] = true;
-        public void ResetTrigger(string name) => parameters.Remove("trigger:" + name);
         public bool GetTrigger(string name) => parameters.ContainsKey("trigger:" + name);
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
@@ -188,8 +183,8 @@ namespace UnityEngine
         }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum TextAnchor { UpperRight = 2 }
+    public enum FontStyle { Bold = 1 }
 
     public class GUIStyleState { public Color textColor = Color.black; }
 
@@ -208,7 +203,6 @@ namespace UnityEngine
         static List<string> pass;
         internal static void BeginPass() => pass = new List<string>();
         internal static void EndPass() { lastLabels = pass; pass = null; }
-        public static void Label(Rect position, string text) => pass?.Add(text);
         public static void Label(Rect position, string text, GUIStyle style) => pass?.Add(text);
     }
 }

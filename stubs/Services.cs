@@ -65,9 +65,6 @@ namespace UnityEngine.SocialPlatforms
 {
     public interface ILocalUser
     {
-        bool authenticated { get; }
-        string userName { get; }
-        string id { get; }
         void Authenticate(Action<bool> callback);
     }
 }
@@ -78,9 +75,6 @@ namespace UnityEngine
     {
         sealed class NoUser : ILocalUser
         {
-            public bool authenticated => false;
-            public string userName => "";
-            public string id => "0";
             public void Authenticate(Action<bool> callback) => callback?.Invoke(false);
         }
         public static ILocalUser localUser { get; } = new NoUser();

@@ -19,8 +19,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { foreach (UnityAction c in calls.ToList()) c(); }
     }
 
@@ -29,8 +27,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in calls.ToList()) c(arg0); }
     }
 }
@@ -48,14 +44,13 @@ namespace UnityEngine.EventSystems
     {
         static readonly EventSystem fallback = new EventSystem();
         public static EventSystem current => World.LiveComponents().OfType<EventSystem>().FirstOrDefault(e => e.isActiveAndEnabled) ?? fallback;
-        public bool IsPointerOverGameObject() => UnityHost.PointerOverUI;
         public bool IsPointerOverGameObject(int pointerId) => UnityHost.PointerOverUI;
     }
 }
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay }
 
     // A root overlay canvas covers the screen: its rectangle is the screen size, centred on it.
     public class Canvas : Behaviour
@@ -88,7 +83,6 @@ namespace UnityEngine.UI
     public class Graphic : EventSystems.UIBehaviour
     {
         public Color color = Color.white;
-        public RectTransform rectTransform => transform as RectTransform ?? go.AddComponent<RectTransform>();
     }
 
     public class Text : Graphic
@@ -158,8 +152,7 @@ namespace UnityEngine.UI
 
     public class ContentSizeFitter : EventSystems.UIBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit = FitMode.Unconstrained;
+        public enum FitMode { Unconstrained }
         public FitMode verticalFit = FitMode.Unconstrained;
     }
 

@@ -397,14 +397,16 @@ public class CombatTests
 		Boss boss = All<Boss>().Single();
 		Assert.True(GameController.instance.BossFightActive);
 		Assert.True(boss.GetComponent<RandomizedSound>().IsPlaying(RandomizedSound.BOSS_START));
+		float lead = boss.transform.position.z - Player.transform.position.z;
 		p.Execute("tap");
-		p.Frames(0.45f);
+		p.Frames(0.6f);
 		Assert.Equal(20, boss.health);
 		Assert.True(boss.GetComponent<RandomizedSound>().IsPlaying(RandomizedSound.BOSS_HIT));
+		Assert.Equal(lead, boss.transform.position.z - Player.transform.position.z, 3); // runs ahead
 		p.Execute("tap");
-		p.Frames(0.45f);
+		p.Frames(0.6f);
 		p.Execute("tap");
-		p.Frames(0.3f);
+		p.Frames(0.6f);
 		Assert.False(boss.gameObject.activeSelf);
 		Assert.False(GameController.instance.BossFightActive);
 		Assert.True(Player.GetComponent<RandomizedSound>().IsPlaying(RandomizedSound.BOSS_WIN));
