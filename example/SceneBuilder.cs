@@ -591,7 +591,7 @@ public static class SceneBuilder
 		boss.transform.position = position;
 		Box(boss, new Vector3(3f, 3f, 1f), Vector3.up * 1.5f, true);
 		Sounds(boss, typeof(RandomizedSound));
-		// a health the pistol can shoot down while the player runs up to the boss
+		// a health the starting pistol beats in a few shots
 		boss.AddComponent<Boss>().maxHealth = 30;
 		return boss;
 	}
