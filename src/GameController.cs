@@ -34,8 +34,12 @@ public class GameController : MonoBehaviour {
 		EventManager.StopListening("GameOver", GameOver);
 	}
 
+	// Each whole metre run also counts towards the run without shooting.
 	public void AddDistance(float amount){
+		int metres = (int)(distance + amount) - (int)distance;
 		distance += amount;
+		if (metres > 0)
+			PlayerDataHelper.instance.GroupAchievIncrement(AchievementController.NOSHOOTING_RUN, metres);
 	}
 
 	/// <summary>
@@ -74,7 +78,10 @@ public class GameController : MonoBehaviour {
 		EventManager.TriggerEvent("UnPause");
 	}
 
+	// Only after a death.
 	public void Revive(){
+		if (PlayerController.instance.alive)
+			return;
 		gameState = GameState.STATE_PLAYING;
 		EventManager.TriggerEvent("Revive");
 	}

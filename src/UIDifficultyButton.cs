@@ -85,6 +85,11 @@ public class UIDifficultyButton : MonoBehaviour
 
     public void SelectButton()
     {
+        // The next Play runs the chosen level at this difficulty.
+        LevelData level = PlayerDataHelper.instance.GetLevelPrefabData(GetComponentInParent<UILevelDifficultySelection>().levelName);
+        level.levelDifficulty = (int)levelDifficulty;
+        GameController.instance.currentLevel = level;
+
         SetButtonSprite(selectedSprite);
         buttonText.color = selectedTextColor;
 

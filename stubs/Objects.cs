@@ -174,6 +174,12 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => go.GetComponentsInChildren(type, includeInactive);
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+                if (t.GetComponent<T>() != null) return t.GetComponent<T>();
+            return default;
+        }
 
         // Engine hooks (no reflection): after AddComponent/copy, and when active-in-hierarchy changes.
         internal virtual void OnAdded() { }

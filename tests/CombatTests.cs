@@ -152,6 +152,22 @@ public class CombatTests
 		Assert.Empty(TestScene.Errors);
 	}
 
+	[Fact]
+	public void PacifistCountsTheWholeMetresRunWithoutAShot()
+	{
+		ScenePlayer p = Play();
+		p.Frames(1f);
+		Assert.InRange(Count(NOSHOOTING_RUN), 5, 100);
+		Assert.Equal((int)GameController.instance.Distance, Count(NOSHOOTING_RUN));
+		p.Execute("tap");
+		Assert.InRange(Count(NOSHOOTING_RUN), 0, 1);
+		GameController.instance.AddDistance(1000f);
+		Assert.Equal("Pacifist", All<UIAchievementCompleted>().Single().achievementText.text);
+		GameController.instance.NewGame();
+		Assert.Equal(0, Count(NOSHOOTING_RUN));
+		Assert.Empty(TestScene.Errors);
+	}
+
 	[Theory]
 	[InlineData(false, 1.5f)]
 	[InlineData(true, 0.75f)]

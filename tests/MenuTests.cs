@@ -309,6 +309,11 @@ public class MenuTests
 		Assert.Equal("DifficultyOn", Button(p, "Level1/Hard").buttonImage.sprite.name);
 		Assert.Equal(Color.black, Button(p, "Level1/Hard").buttonText.color);
 		Assert.Equal("DifficultyOff", Button(p, "Level5/Medium").buttonImage.sprite.name);
+		p.Execute("press OpenMain");
+		p.Execute("press Play");
+		p.Frames(1f);
+		BotEnemy bot = UnityEngine.Object.FindObjectsOfType<BotEnemy>().First();
+		Assert.Equal(Mathf.RoundToInt(bot.maxHealth * 1.4f), bot.health); // Level5's multiplier
 		Assert.Empty(TestScene.Errors);
 	}
 

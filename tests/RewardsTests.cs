@@ -342,13 +342,14 @@ public class RewardsTests
 	}
 
 	[Fact]
-	public void DifficultyRisesOnlyWhenEveryAvailableMissionIsMet()
+	public void TheChosenDifficultyRisesOnlyWhenEveryAvailableMissionIsMet()
 	{
-		ScenePlayer p = TestScene.Build();
+		string folder = TestScene.NewFolder();
+		ScenePlayer p = TestScene.Build(folder);
 		Data.TutorialDone = true;
 		Data.GetLevelSaveData("Level1").levelDifficulty = 2;
-		GameController.instance.currentLevel.levelDifficulty = 2;
-		p.Execute("press Play");
+		foreach (string command in new[] { "press OpenLevelsPanel", "press Level1/Medium", "press OpenMain", "press Play" })
+			p.Execute(command);
 		KillBoss(p);
 		Assert.True(Data.GetCompletedLevelMissions("Level1", 1).pistol);
 		Assert.Equal(2, Data.GetLevelSaveData("Level1").levelDifficulty);
@@ -359,6 +360,9 @@ public class RewardsTests
 		Assert.Equal(3, Data.GetLevelSaveData("Level1").levelDifficulty);
 		Assert.Equal(5 + 1 + 1 + 1, Data.Crystals);
 		Assert.Empty(TestScene.Errors);
+		p = TestScene.Build(folder);
+		p.Execute("press OpenLevelsPanel");
+		Assert.True(p.Find<Button>("Level1/Hard").interactable);
 	}
 
 	[Theory]

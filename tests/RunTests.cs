@@ -338,6 +338,21 @@ public class RunTests
 		Assert.Empty(TestScene.Errors);
 	}
 
+	[Fact]
+	public void ReviveDoesNothingUnlessThePlayerIsDead()
+	{
+		ScenePlayer p = TestScene.Build();
+		p.Execute("press Revive");
+		Assert.Equal(GameState.STATE_NONE, GameController.instance.gameState);
+		p = EmptyRoad();
+		p.Execute("press Revive");
+		Assert.False(PlayerController.instance.Invincible);
+		p.Execute("press Pause");
+		p.Execute("press Revive");
+		Assert.Equal(GameState.STATE_PAUSED, GameController.instance.gameState);
+		Assert.Empty(TestScene.Errors);
+	}
+
 	[Theory]
 	[InlineData(DeathAnimation.Fall, true)]
 	[InlineData(DeathAnimation.Smash, false)]
