@@ -82,9 +82,9 @@ public class ScenePlayer
 		switch (words[0])
 		{
 			case "swipe":
-				if (words.Length < 2) return false;
-				Vector2 dir = words[1] == "left" ? Vector2.left : words[1] == "right" ? Vector2.right : words[1] == "up" ? Vector2.up : Vector2.down;
-				Swipe(dir);
+				int direction = words.Length < 2 ? -1 : Array.IndexOf(new[] { "left", "right", "up", "down" }, words[1]);
+				if (direction < 0) return false;
+				Swipe(new[] { Vector2.left, Vector2.right, Vector2.up, Vector2.down }[direction]);
 				return true;
 			case "tap":
 				Tap();
@@ -142,6 +142,10 @@ public class ScenePlayer
 		int n = 0;
 		foreach (string label in UnityHost.GuiLabels)
 			now["gui " + n++] = label;
+		// A text that went off screen is printed again when it comes back.
+		foreach (string key in new List<string>(shown.Keys))
+			if (!now.ContainsKey(key))
+				shown.Remove(key);
 		foreach (KeyValuePair<string, string> entry in now)
 		{
 			string old;

@@ -27,6 +27,8 @@ public class GameScene
 	public GameObject explosionPrefab;
 	public readonly List<GameObject> trackPieces = new List<GameObject>();
 	readonly HashSet<GameObject> loaded = new HashSet<GameObject>();
+	// Where each track coin stands when built; a taken coin hides itself and the magnet moves it.
+	internal readonly Dictionary<Transform, Vector3> coinPlaces = new Dictionary<Transform, Vector3>();
 
 	/// <summary>Track pieces come in as the player nears them, as the level's pieces load.</summary>
 	public const float LOAD_AHEAD = 40f;
@@ -49,6 +51,11 @@ public class GameScene
 		loaded.Clear();
 		foreach (GameObject piece in trackPieces)
 			piece.SetActive(false);
+		foreach (KeyValuePair<Transform, Vector3> coin in coinPlaces)
+		{
+			coin.Key.localPosition = coin.Value;
+			coin.Key.gameObject.SetActive(true);
+		}
 	}
 }
 
@@ -400,6 +407,7 @@ public static class SceneBuilder
 		controller.horseSlider = horseIcon;
 		controller.bullButton = Btn("Bull", hud.transform, controller.ActivateBull);
 		controller.bullButton.gameObject.AddComponent<UIPulsate>().enabled = false;
+		controller.bullButton.interactable = false; // a run's full charge enables it
 		controller.bullFillImage = Node("BullFill", controller.bullButton.transform).AddComponent<Image>();
 		controller.horseshoeButton = Btn("Horseshoe", hud.transform, controller.ActivateHorseshoe);
 		controller.horseshoeFillImage = Node("HorseshoeFill", controller.horseshoeButton.transform).AddComponent<Image>();
@@ -460,6 +468,8 @@ public static class SceneBuilder
 	{
 		piece.transform.SetParent(scene.track.transform);
 		scene.trackPieces.Add(piece);
+		foreach (Gold coin in piece.GetComponentsInChildren<Gold>(true))
+			scene.coinPlaces[coin.transform.parent] = coin.transform.parent.localPosition;
 	}
 
 	static Mesh Quad()

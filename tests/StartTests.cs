@@ -27,6 +27,8 @@ public class StartTests
 		ScenePlayer p = TestScene.Build();
 		PlayerController player = PlayerController.instance;
 		UIController hud = UIController.instance;
+		p.Execute("press Bull");
+		Assert.False(player.BullON);
 
 		p.Execute("press Play");
 		Assert.Equal(GameState.STATE_PLAYING, GameController.instance.gameState);
@@ -37,6 +39,8 @@ public class StartTests
 		int distance = Shown(hud.distanceText);
 		p.Execute("swipe left");
 		Assert.Equal(-1, player.PlayerPosition);
+		Assert.False(p.Execute("swipe sideways"));
+		Assert.Equal(-1, player.PlayerPosition);
 		string ammo = hud.ammoText.text;
 		p.Execute("tap");
 		Assert.Equal("6/6", ammo);
@@ -44,6 +48,36 @@ public class StartTests
 		p.Execute("wait 2");
 		Assert.Equal(-1.5f, player.transform.position.x, 3);
 		Assert.True(Shown(hud.distanceText) > distance + 20, hud.distanceText.text);
+		Assert.Empty(TestScene.Errors);
+	}
+
+	[Fact]
+	public void ATextBackOnScreenIsPrintedAgain()
+	{
+		ScenePlayer p = TestScene.Build();
+		p.Execute("press OpenCharacters");
+		Assert.Contains("BuyOrEquip/EquipText: EQUIP", p.Changes());
+		p.Execute("press OpenMain");
+		p.Changes();
+		p.Execute("press OpenCharacters");
+		Assert.Contains("BuyOrEquip/EquipText: EQUIP", p.Changes());
+	}
+
+	[Fact]
+	public void ANewRunOfTheSameStartHoldsAllItsCoinsAgain()
+	{
+		ScenePlayer p = TestScene.Playing();
+		MissionController missions = MissionController.instance;
+		for (int run = 0; run < 2; run++)
+		{
+			p.Execute("swipe left");
+			p.Frames(3f);
+			Assert.Equal(3, missions.totalCash);
+			Assert.Equal(3, missions.collectedCash);
+			for (int i = 0; i < 3; i++)
+				p.scene.player.GetComponent<PlayerMovement>().Hit(DeathAnimation.Smash, ObstacleType.Bot);
+			p.Execute("press Play");
+		}
 		Assert.Empty(TestScene.Errors);
 	}
 
