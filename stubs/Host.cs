@@ -344,8 +344,7 @@ namespace UnityEngine
         static Dictionary<string, float> Read()
         {
             if (!File.Exists(FilePath)) return new Dictionary<string, float>();
-            try { return JsonSerializer.Deserialize<Dictionary<string, float>>(File.ReadAllText(FilePath)) ?? new Dictionary<string, float>(); }
-            catch (JsonException) { Debug.LogWarning("PlayerPrefs file unreadable, starting empty: " + FilePath); return new Dictionary<string, float>(); }
+            return JsonSerializer.Deserialize<Dictionary<string, float>>(File.ReadAllText(FilePath));
         }
         public static void SetFloat(string key, float value) => Floats[key] = value;
         public static float GetFloat(string key, float defaultValue = 0f) => Floats.TryGetValue(key, out float v) ? v : defaultValue;
@@ -359,19 +358,15 @@ namespace UnityEngine
         public string text => content;
     }
 
-    // Only text assets exist: <program folder>/Resources/<path>.json or .txt (the data files shipped
-    // with the main code). Any other asset type loads as null.
+    // Only text assets exist: <program folder>/Resources/<path>.json (the data files shipped with the
+    // main code). Any other asset type loads as null.
     public static class Resources
     {
         public static T Load<T>(string path) where T : Object
         {
             if (!typeof(T).IsAssignableFrom(typeof(TextAsset))) return null;
-            foreach (string ext in new[] { ".json", ".txt", ".bytes" })
-            {
-                string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
-                if (File.Exists(file)) return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) } as T;
-            }
-            return null;
+            string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
+            return File.Exists(file) ? new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) } as T : null;
         }
     }
 

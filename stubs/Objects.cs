@@ -42,13 +42,8 @@ namespace UnityEngine
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
         public static void Destroy(Object obj) => World.Destroy(obj);
-        // The stand-in's one scene is never unloaded, so every root object already outlives it; as in
-        // Unity, only root objects qualify.
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null && go.transform.parent != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
-        }
+        // The stand-in's one scene is never unloaded, so every object already outlives it.
+        public static void DontDestroyOnLoad(Object target) { }
 
         public static T Instantiate<T>(T original) where T : Object => Cloner.Instantiate(original, false, default, default);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Cloner.Instantiate(original, true, position, rotation);
@@ -91,7 +86,6 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
-            if (destroyed) throw new InvalidOperationException("AddComponent on a destroyed GameObject");
             if (type == typeof(Transform)) return tr;
             if (typeof(RectTransform).IsAssignableFrom(type)) return tr as RectTransform ?? ReplaceTransform();
             var c = (Component)Activator.CreateInstance(type, true);
@@ -232,7 +226,6 @@ namespace UnityEngine
         // Keeps the world pose, as Unity's SetParent(p) does.
         public void SetParent(Transform p)
         {
-            if (p == this || (p != null && p.IsChildOf(this))) throw new InvalidOperationException("Cannot parent a transform to itself or its child");
             Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
             parentT?.children.Remove(this);
             parentT = p;
@@ -278,7 +271,6 @@ namespace UnityEngine
 
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
     }
 
     // UI rectangle. Plain model: anchors are not resolved; anchoredPosition is the pivot's position in

@@ -10,12 +10,11 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2 }
 
     [Flags]
     public enum RigidbodyConstraints
     {
-        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
         FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64
     }
 
@@ -36,14 +35,13 @@ namespace UnityEngine
         // The body goes there at the next step (a non-kinematic one then moves on by its velocity).
         public void MovePosition(Vector3 p) { movePos = p; hasMove = true; }
 
-        // Applied at the next physics step, as Unity does: Force/Acceleration over the step, Impulse/VelocityChange at once.
+        // Applied at the next physics step, as Unity does: Force over the step, Impulse/VelocityChange at once.
         public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
         {
             float m = mass > 0 ? mass : 1;
             switch (mode)
             {
                 case ForceMode.Force: pendingAcc += f / m; break;
-                case ForceMode.Acceleration: pendingAcc += f; break;
                 case ForceMode.Impulse: pendingDv += f / m; break;
                 case ForceMode.VelocityChange: pendingDv += f; break;
             }
@@ -63,9 +61,6 @@ namespace UnityEngine
             {
                 vel += pendingDv + pendingAcc * dt;
                 if (useGravity) vel += Physics.gravity * dt;
-                if ((constraints & RigidbodyConstraints.FreezePositionX) != 0) vel.x = 0;
-                if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) vel.y = 0;
-                if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) vel.z = 0;
                 angVel += pendingAngAcc * dt;
                 if ((constraints & RigidbodyConstraints.FreezeRotationX) != 0) angVel.x = 0;
                 if ((constraints & RigidbodyConstraints.FreezeRotationY) != 0) angVel.y = 0;

@@ -33,7 +33,7 @@ namespace UnityEngine
         public float[] layerCullDistances
         {
             get => (float[])cullDistances.Clone();
-            set { if (value == null || value.Length != 32) throw new ArgumentException("Array needs to contain exactly 32 floats for layerCullDistances."); cullDistances = (float[])value.Clone(); }
+            set => cullDistances = (float[])value.Clone();
         }
         public static Camera main => World.LiveComponents().OfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.tag == "MainCamera");
     }

@@ -11,13 +11,12 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok, InvalidData }
+    public enum AnalyticsResult { Ok }
 
     public static class Analytics
     {
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
-            if (string.IsNullOrEmpty(customEventName)) return AnalyticsResult.InvalidData;
             UnityHost.AnalyticsEvents.Add(new KeyValuePair<string, IDictionary<string, object>>(customEventName,
                 new Dictionary<string, object>(eventData ?? new Dictionary<string, object>())));
             return AnalyticsResult.Ok;
@@ -53,7 +52,6 @@ namespace UnityEngine.Purchasing
     {
         public static void Purchase(string productId, Action<bool> onResult)
         {
-            if (string.IsNullOrEmpty(productId)) throw new ArgumentException("productId is empty");
             bool paid = UnityHost.PurchasesPay;
             Debug.Log("Purchase of " + productId + (paid ? " paid" : " not paid"));
             onResult?.Invoke(paid);

@@ -50,24 +50,21 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay }
-
     // A root overlay canvas covers the screen: its rectangle is the screen size, centred on it.
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
         bool IsRoot { get { for (Transform t = transform.parentT; t != null; t = t.parentT) if (t.go.GetComponent(typeof(Canvas)) != null) return false; return true; } }
         internal override void OnAdded() { go.AddComponent<RectTransform>(); FitScreen(); }
         internal void FitScreen()
         {
-            if (renderMode != RenderMode.ScreenSpaceOverlay || !IsRoot || !(transform is RectTransform rt)) return;
+            if (!IsRoot || !(transform is RectTransform rt)) return;
             rt.sizeDelta = new Vector2(Screen.width, Screen.height);
             rt.localPosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
         }
     }
 
     // The end-of-frame layout pass: enabled VerticalLayoutGroups stack their active children from the
-    // top (padding, spacing, LayoutElement heights), a ContentSizeFitter sizes its rectangle to them.
+    // top, each at its own height.
     static class Layout
     {
         internal static void Run()
@@ -137,55 +134,21 @@ namespace UnityEngine.UI
 
     public class Shadow : EventSystems.UIBehaviour { }
 
-    [Serializable]
-    public class RectOffset
-    {
-        public int left, right, top, bottom;
-        public int vertical => top + bottom;
-    }
+    public class LayoutElement : EventSystems.UIBehaviour { }
 
-    public class LayoutElement : EventSystems.UIBehaviour
-    {
-        public bool ignoreLayout;
-        public float preferredHeight = -1;
-    }
-
-    public class ContentSizeFitter : EventSystems.UIBehaviour
-    {
-        public enum FitMode { Unconstrained }
-        public FitMode verticalFit = FitMode.Unconstrained;
-    }
+    public class ContentSizeFitter : EventSystems.UIBehaviour { }
 
     public class VerticalLayoutGroup : EventSystems.UIBehaviour
     {
-        public RectOffset padding = new RectOffset();
-        public float spacing;
-        public bool childControlHeight = true;
-
-        static float Height(RectTransform c)
-        {
-            var le = c.go.GetComponent(typeof(LayoutElement)) as LayoutElement;
-            if (le != null && le.enabled && le.preferredHeight >= 0) return le.preferredHeight;
-            return c.sizeDelta.y;
-        }
-
         internal void Arrange()
         {
             if (!(transform is RectTransform rt)) return;
-            var items = rt.children.OfType<RectTransform>().Where(c => c.go.activeSelf &&
-                !(c.go.GetComponent(typeof(LayoutElement)) is LayoutElement le && le.enabled && le.ignoreLayout)).ToList();
-            float total = padding.vertical + items.Sum(Height) + spacing * Math.Max(0, items.Count - 1);
-            var fitter = go.GetComponent(typeof(ContentSizeFitter)) as ContentSizeFitter;
-            if (fitter != null && fitter.enabled && fitter.verticalFit != ContentSizeFitter.FitMode.Unconstrained)
-                rt.sizeDelta = new Vector2(rt.sizeDelta.x, total);
             Rect r = rt.rect;
-            float y = r.yMax - padding.top, x = r.center.x + (padding.left - padding.right) / 2f;
-            foreach (RectTransform c in items)
+            float y = r.yMax;
+            foreach (RectTransform c in rt.children.OfType<RectTransform>().Where(c => c.go.activeSelf))
             {
-                float h = Height(c);
-                if (childControlHeight) c.sizeDelta = new Vector2(c.sizeDelta.x, h);
-                c.localPosition = new Vector3(x + (c.pivot.x - 0.5f) * c.sizeDelta.x, y - (1 - c.pivot.y) * h, c.localPosition.z);
-                y -= h + spacing;
+                c.localPosition = new Vector3(r.center.x + (c.pivot.x - 0.5f) * c.sizeDelta.x, y - (1 - c.pivot.y) * c.sizeDelta.y, c.localPosition.z);
+                y -= c.sizeDelta.y;
             }
         }
     }

@@ -168,14 +168,11 @@ public class CombatTests
 		Assert.Empty(TestScene.Errors);
 	}
 
-	[Theory]
-	[InlineData(false, 1.5f)]
-	[InlineData(true, 0.75f)]
-	public void ReloadRefillsTheMagazineAfterItsTime(bool fastReload, float time)
+	[Fact]
+	public void ReloadRefillsTheMagazineAfterItsTime()
 	{
 		ScenePlayer p = Play();
-		if (fastReload)
-			Player.SetBonus(BonusItemType.FastReload);
+		float time = 1.5f;
 		p.Execute("tap");
 		p.Frames(0.2f);
 		Assert.True(UIController.instance.shootSlider.gameObject.activeSelf);

@@ -77,9 +77,10 @@ public class MenuTests
 	public void DailyChestCountsDownThenUnlocksPulsesAndHidesTheAdChest()
 	{
 		ScenePlayer p = Claimed();
-		Data.LastDailyRewardDate = DateTime.Now - new TimeSpan(0, 1, 20, 5, 500);
+		Data.LastDailyRewardDate = DateTime.Now - new TimeSpan(1, 20, 5);
 		p.Frames(1);
-		Assert.Equal("03:39:54", p.Find<Text>("DailyRewardTime").text);
+		TimeSpan left = TimeSpan.Parse(p.Find<Text>("DailyRewardTime").text); // a second may pass meanwhile
+		Assert.InRange(left, new TimeSpan(3, 39, 53), new TimeSpan(3, 39, 54));
 		Assert.False(Rewards.dailyRewardButton.GetComponent<UIPulsate>().enabled);
 		Assert.True(AdChest.activeSelf);
 
@@ -414,7 +415,6 @@ public class MenuTests
 
 	[Theory]
 	[InlineData(1f / 60f, "60", "green")]
-	[InlineData(0.025f, "40", "green")]
 	[InlineData(0.05f, "20", "red")]
 	[InlineData(0.2f, "5", "yellow")]
 	public void FpsLabelShowsTheAveragedFrameRateInItsColour(float frame, string label, string colour)

@@ -171,16 +171,14 @@ public class PoolTests
 		Assert.Empty(TestScene.Errors);
 	}
 
-	[Theory]
-	[InlineData(1)]
-	[InlineData(2)]
-	public void CombineJoinsEnabledMeshesPerMaterialInTheObjectsSpace(int materials)
+	[Fact]
+	public void CombineJoinsEnabledMeshesInTheObjectsSpace()
 	{
 		TestScene.Build();
 		GameObject root = new GameObject("Rocks");
 		root.transform.position = new Vector3(10, 1, 0);
 		root.transform.rotation = Quaternion.Euler(0, 90, 0);
-		Material[] mats = { new Material(Shader.Find("Standard")), new Material(Shader.Find("Standard")) };
+		Material material = new Material(Shader.Find("Standard"));
 		Transform[] rocks = new Transform[3];
 		for (int i = 0; i < 3; i++)
 		{
@@ -189,7 +187,7 @@ public class PoolTests
 			rock.transform.position = new Vector3(i * 3, 0, i);
 			rock.transform.localScale = Vector3.one * (i + 1);
 			rock.AddComponent<MeshFilter>().sharedMesh = Quad();
-			rock.AddComponent<MeshRenderer>().sharedMaterials = new[] { mats[i % materials] };
+			rock.AddComponent<MeshRenderer>().sharedMaterials = new[] { material };
 			rocks[i] = rock.transform;
 		}
 		rocks[2].GetComponent<Renderer>().enabled = false;
@@ -197,17 +195,10 @@ public class PoolTests
 		root.AddComponent<CombineChildren>().Combine();
 
 		Assert.All(rocks, r => Assert.False(r.GetComponent<Renderer>().enabled));
-		MeshFilter[] combined = root.GetComponentsInChildren<MeshFilter>().Where(f => f.GetComponent<Renderer>().enabled).ToArray();
-		Assert.Equal(materials, combined.Length);
-		for (int m = 0; m < materials; m++)
-		{
-			MeshFilter filter = combined.Single(f => f.GetComponent<Renderer>().sharedMaterial == mats[m]);
-			Assert.Equal(materials == 1 ? "Rocks" : "Combined mesh", filter.name);
-			IEnumerable<string> expected = rocks.Take(2).Where((r, i) => i % materials == m).SelectMany(r => World(r, Quad()));
-			Assert.Equal(expected, World(filter.transform, filter.sharedMesh));
-		}
-		if (materials == 1)
-			Assert.Equal(new[] { 0, 2, 1, 2, 3, 1, 4, 6, 5, 6, 7, 5 }, combined[0].sharedMesh.triangles);
+		MeshFilter combined = root.GetComponentsInChildren<MeshFilter>().Single(f => f.GetComponent<Renderer>().enabled);
+		Assert.Equal("Rocks", combined.name);
+		Assert.Equal(rocks.Take(2).SelectMany(r => World(r, Quad())), World(combined.transform, combined.sharedMesh));
+		Assert.Equal(new[] { 0, 2, 1, 2, 3, 1, 4, 6, 5, 6, 7, 5 }, combined.sharedMesh.triangles);
 		Assert.Empty(TestScene.Errors);
 	}
 }

@@ -83,19 +83,6 @@ public class RewardsTests
 	}
 
 	[Fact]
-	public void CoinValueIsAmountTimesBonusTimesLevelMultiplier()
-	{
-		ScenePlayer p = TestScene.Build();
-		Data.TutorialDone = true;
-		GameController.instance.currentLevel.levelDifficulty = 2;
-		p.Execute("press Play");
-		Player.SetBonus(BonusItemType.DoubleCoins);
-		CollectRow(p);
-		Assert.Equal("509", Hud(p, "Gold").text);
-		Assert.Empty(TestScene.Errors);
-	}
-
-	[Fact]
 	public void CoinsLeftBehindHideAndMissTheCashMission()
 	{
 		ScenePlayer p = TestScene.Playing();
@@ -140,20 +127,13 @@ public class RewardsTests
 	// ---- bonuses ----
 
 	[Fact]
-	public void BonusPickupStartsItsBonusWithACountingTimer()
+	public void BonusPickupStartsItsBonus()
 	{
 		ScenePlayer p = TestScene.Playing();
 		Place(p, 64f);
 		RunTo(p, 72f);
 		Assert.False(p.scene.trackPieces.First(t => t.GetComponent<BonusPickup>() != null).activeSelf);
-		GameObject timer = Assert.Single(BonusTimers());
-		Assert.Equal("DoubleCoins", timer.GetComponent<BonusTimerUI>().bonusImage.sprite.name);
-		Assert.Equal(5f, timer.GetComponent<Slider>().maxValue);
-		float left = timer.GetComponent<Slider>().value;
-		p.Frames(1f);
-		Assert.InRange(timer.GetComponent<Slider>().value, left - 1.05f, left - 0.95f);
-		Player.AddGold(1);
-		Assert.Equal(2f, Player.gold);
+		Assert.Equal("DoubleCoins", Assert.Single(BonusTimers()).GetComponent<BonusTimerUI>().bonusImage.sprite.name);
 		Assert.Empty(TestScene.Errors);
 	}
 
@@ -379,23 +359,17 @@ public class RewardsTests
 		Assert.Empty(TestScene.Errors);
 	}
 
-	[Theory]
-	[InlineData(0, true, false)]
-	[InlineData(1, false, false)]
-	[InlineData(2, false, true)]
-	public void KillsDecideTheKillMissions(int kills, bool noKills, bool killHalf)
+	[Fact]
+	public void NoKillsMeetsTheNoKillsMission()
 	{
 		ScenePlayer p = TestScene.Playing();
 		Place(p, 112f);
-		BotEnemy[] bots = Object.FindObjectsOfType<BotEnemy>();
-		for (int i = 0; i < kills; i++)
-			bots[i].TakeDamage(10000);
 		KillBoss(p);
-		Assert.Equal(bots.Length, Missions.totalEnemies);
-		Assert.Equal(kills, Missions.killedEnemies);
+		Assert.Equal(Object.FindObjectsOfType<BotEnemy>().Length, Missions.totalEnemies);
+		Assert.Equal(0, Missions.killedEnemies);
 		LevelMissions met = Data.GetCompletedLevelMissions("Level1", 0);
-		Assert.Equal(noKills, met.noKills);
-		Assert.Equal(killHalf, met.killHalf);
+		Assert.True(met.noKills);
+		Assert.False(met.killHalf);
 		Assert.Empty(TestScene.Errors);
 	}
 

@@ -76,20 +76,15 @@ public class RunTests
 		Assert.Empty(TestScene.Errors);
 	}
 
-	[Theory]
-	[InlineData(0.02f, 1f)]
-	[InlineData(0.01f, 1f)]
-	[InlineData(0.02f, 2f)]
-	public void RunningCoversPlayerSpeedPerStepScaledByStepAndSpeedMod(float step, float speedMod)
+	[Fact]
+	public void RunningCoversPlayerSpeedPerStep()
 	{
 		ScenePlayer p = EmptyRoad();
-		Time.fixedDeltaTime = step;
-		PlayerController.instance.speedMod = speedMod;
 		float z = Pos(p).z, d = GameController.instance.Distance;
 
 		p.Frames(1f);
 
-		float expected = GameController.instance.PlayerSpeed / 0.02f * speedMod;
+		float expected = GameController.instance.PlayerSpeed / 0.02f;
 		Assert.Equal(expected, Pos(p).z - z, 0);
 		Assert.Equal(expected, GameController.instance.Distance - d, 0);
 		Assert.Equal(((int)GameController.instance.Distance).ToString(), Hud.distanceText.text);

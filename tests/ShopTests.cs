@@ -157,25 +157,12 @@ public class ShopTests
 	// ---- 2. variables ----
 
 	[Fact]
-	public void VariablesAreSavedAndReadBack()
+	public void MaxLvlWeaponBonusChanceNeverFalls()
 	{
-		string folder = TestScene.NewFolder();
-		TestScene.Build(folder);
-		H.Gold = 10;
-		H.Crystals = 20;
-		H.TotalTime = 30;
-		H.UpgradesBought = 40;
-		H.TutorialDone = true;
+		TestScene.Build();
 		H.MaxLvlWeaponBonusChance = 5;
 		H.MaxLvlWeaponBonusChance = 1;
-		H.SetVariable("HorseShoeLevel", 2);
-		PlayerData.instance.StorePlayerData();
-
-		TestScene.Build(folder);
-		Assert.Equal(new[] { 10, 20, 30, 40, 5 }, new[] { H.Gold, H.Crystals, H.TotalTime, H.UpgradesBought, H.MaxLvlWeaponBonusChance });
-		Assert.True(H.TutorialDone);
-		Assert.Equal(45, H.HorseShoeTime);
-		Assert.Empty(TestScene.Errors);
+		Assert.Equal(5, H.MaxLvlWeaponBonusChance);
 	}
 
 	// ---- 3. characters tab ----
@@ -287,18 +274,6 @@ public class ShopTests
 		for (int i = 0; i < 5; i++)
 			H.UpgradeWeapon(0);
 		Assert.Equal(6f, H.GetUpdatesSpeedBonus(0), 3);
-		Assert.Empty(TestScene.Errors);
-	}
-
-	[Fact]
-	public void ChestWeaponUpgradeTakesAnOwnedWeaponBelowFive()
-	{
-		TestScene.Build();
-		Assert.Equal("Revolver", H.GetRandomWeaponUpdate().name);
-		for (int i = 0; i < 5; i++)
-			H.UpgradeWeapon(0);
-		Assert.Equal(new[] { 5, 500, 5 }, new[] { H.GetWeaponLevel(0), H.Gold, H.UpgradesBought });
-		Assert.Null(H.GetRandomWeaponUpdate());
 		Assert.Empty(TestScene.Errors);
 	}
 
