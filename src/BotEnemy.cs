@@ -132,7 +132,8 @@ public class BotEnemy : MonoBehaviour {
 
         foreach(ParticleSystem particle in particles)
         {
-            particle.Pause();
+            if (particle.isPlaying)
+                particle.Pause();
         }
     }
 
@@ -148,7 +149,9 @@ public class BotEnemy : MonoBehaviour {
 
         foreach (ParticleSystem particle in particles)
         {
-            particle.Play();
+            // Only systems paused by Pause resume; stopped ones stay stopped.
+            if (particle.isPaused)
+                particle.Play();
         }
     }
 
@@ -263,7 +266,7 @@ public class BotEnemy : MonoBehaviour {
         }
 
         // A bot that is both ranged and melee picks a gun or a melee tool with equal odds; cave
-        // levels use the pickaxe in place of the shovel.
+        // levels use the pickaxe in place of the shovel, and a bot holding only one of them uses it.
         if (gun != null && ranged) {
             if (shovel != null || pickaxe != null) {
                 if (melee) {
@@ -276,7 +279,7 @@ public class BotEnemy : MonoBehaviour {
                         gun.SetActive(true);
                     } else {
                         // Shovel
-                        if (GameController.instance.IsCaveLevel)
+                        if ((GameController.instance.IsCaveLevel && pickaxe != null) || shovel == null)
                         {
                             anim.SetFloat("Weapon", 2);
                             pickaxe.SetActive(true);
@@ -322,7 +325,7 @@ public class BotEnemy : MonoBehaviour {
                 if (melee)
                 {
                     // Shovel
-                    if (GameController.instance.IsCaveLevel)
+                    if ((GameController.instance.IsCaveLevel && pickaxe != null) || shovel == null)
                     {
                         anim.SetFloat("Weapon", 2);
                         pickaxe.SetActive(true);

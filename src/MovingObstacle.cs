@@ -74,7 +74,7 @@ public class MovingObstacle : MonoBehaviour {
     {
         if (moving && !paused)
         {
-            transform.position += (transform.parent.position - startPos).normalized * GameController.instance.PlayerSpeed * Time.deltaTime * k;
+            transform.position += (startPos - transform.parent.position).normalized * GameController.instance.PlayerSpeed * Time.deltaTime * k;
             // Keeps the local height fixed so the knocked piece slides without rising or sinking.
             transform.localPosition = new Vector3(transform.localPosition.x, initialPosition.y, transform.localPosition.z);
 

@@ -138,11 +138,13 @@ public class ObjectPooler : MonoBehaviour
 	{
 		for (int i=0; i <pooledObjectsList.Count; i++)
 		{
-			// Walks backwards so RemoveAt does not shift entries still to be visited.
-			for (int j=pooledObjectsList[i].Count-1; j>=0; j--)
+			// Walks backwards so RemoveAt does not shift entries still to be visited; the first
+			// pooledAmount instances always stay.
+			for (int j=pooledObjectsList[i].Count-1; j>=pooledAmount; j--)
 			{
 				if (!pooledObjectsList[i][j].activeInHierarchy)
 				{
+					Destroy(pooledObjectsList[i][j]);
 					pooledObjectsList[i].RemoveAt(j);
 				}
 			}

@@ -16,8 +16,8 @@ public class PauseAnimationParticle : MonoBehaviour
 
 	void OnEnable()
 	{
-		// Cleared on every enable so a resume only replays a system that was playing at the latest
-		// pause.
+		// Cleared on every enable and resume so a resume only replays a system that was playing at
+		// the latest pause.
 		particlesWerePlaying = false;
 		EventManager.StartListening("Pause", Pause);
 		EventManager.StartListening("UnPause", UnPause);
@@ -49,6 +49,7 @@ public class PauseAnimationParticle : MonoBehaviour
 	{
 		if (partSystem && particlesWerePlaying)
 		{
+			particlesWerePlaying = false;
 			partSystem.Play();
 		}
 		if (animator)

@@ -69,7 +69,7 @@ public class PlayerData : MonoBehaviour
         // Singleton
         if (instance == null) 
         {
-            initialData = data;
+            initialData = GetPlayerData(GetEncryptedDataInBytes());
             instance = this;
 			DontDestroyOnLoad(gameObject);
             filePath = Application.persistentDataPath + "/player.dat";
@@ -85,6 +85,7 @@ public class PlayerData : MonoBehaviour
 
 	public void ResetData() {
 		data = initialData;
+		initialData = GetPlayerData(GetEncryptedDataInBytes());
 		UpdateData (data);
         playerDataHelper.ReassignData(data);
 		StorePlayerData(); 
@@ -484,7 +485,7 @@ public class PlayerData : MonoBehaviour
 	//Process data fron game Services
 	public void ProcessDataFromCloud(byte[] gameData) {
 		try {
-			data = GetPlayerData(gameData);
+			UpdateData(GetPlayerData(gameData));
 			playerDataHelper.ReassignData(data);
 		}
 		catch (Exception ex) {

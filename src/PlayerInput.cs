@@ -46,6 +46,9 @@ public class PlayerInput : MonoBehaviour {
             if(Input.touchCount > 0)
             {
                 Touch mouse = Input.touches[0];
+                // A new touch forgets one that ended without an Ended phase, e.g. cancelled.
+                if (mouse.phase == TouchPhase.Began)
+                    touchStarted = false;
                 // A touch that starts over UI is never tracked, so pressing buttons does not also
                 // cause a swipe or a shot.
                 if (mouse.phase == TouchPhase.Began && !IsPointerOverUI())

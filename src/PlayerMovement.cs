@@ -132,6 +132,8 @@ public class PlayerMovement : MonoBehaviour
     void Pause()
     {
         anim.speed = 0f;
+        if (mounted)
+            horseAnim.speed = 0f;
 
         rig.useGravity = false;
         pauseVelocity = rig.velocity;

@@ -241,9 +241,12 @@ public class PlayerShooting : MonoBehaviour
 
     public void Reload()
     {
-        // Does nothing when already full, so the reload achievement is not counted.
+        // When already full it only ends the reload, so the reload achievement is not counted.
         if (ammoLeft == ammoTotal)
+        {
+            reloading = false;
             return;
+        }
 
         PlayerDataHelper.instance.GroupAchievIncrement(AchievementController.RELOAD, 1);
         ammoLeft = ammoTotal;

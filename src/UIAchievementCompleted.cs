@@ -89,10 +89,18 @@ public class UIAchievementCompleted : MonoBehaviour
                 timer = 0;
                 // Cleared before destroying so a waiting notice can start on its next Update.
                 active = false;
+                slidingStatus = SlidingStatus.NONE;
 
                 Destroy(gameObject);
             }
         }
+    }
+
+    void OnDestroy()
+    {
+        // A notice destroyed before it finished sliding out frees the flag for the next one.
+        if (slidingStatus != SlidingStatus.NONE)
+            active = false;
     }
 
     public void SetAchievementText(string text)

@@ -28,9 +28,14 @@ public class UIBoosterItem : MonoBehaviour
 
     void Awake()
     {
-        // Items are only added, never removed, so the list also holds items whose scene was
-        // unloaded.
+        // Each item leaves the list when it is destroyed, so a reloaded screen refreshes only live
+        // items.
         boosterItems.Add(this);
+    }
+
+    void OnDestroy()
+    {
+        boosterItems.Remove(this);
     }
 
     void OnEnable()

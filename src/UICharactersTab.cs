@@ -40,8 +40,8 @@ public class UICharactersTab : MonoBehaviour
     {
         // We load the character
         SelectCharacter(currentSelectedChar);
-        // currentSelectedSkin is reset to 0 by SelectCharacter just before this call.
-        LoadEquippedCharacter(currentSelectedChar, currentSelectedSkin, -1, -1);
+        // -1 loads the equipped character and skin.
+        LoadEquippedCharacter(-1, -1, -1, -1);
     }
 
     void OnDisable()
@@ -56,7 +56,7 @@ public class UICharactersTab : MonoBehaviour
         // Reloads the model only when the character changes; the skin is always reset to 0.
         if (currentSelectedChar != charId)
         {
-            LoadEquippedCharacter(charId, currentSelectedSkin, -1, -1);
+            LoadEquippedCharacter(charId, 0, -1, -1);
         }
 
         currentSelectedChar = charId;

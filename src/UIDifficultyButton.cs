@@ -40,8 +40,7 @@ public class UIDifficultyButton : MonoBehaviour
 
     void OnDestroy()
     {
-        // Clears the whole shared list when any one button is destroyed.
-        difficultyButtons.Clear();
+        difficultyButtons.Remove(this);
     }
 
     /// <summary>

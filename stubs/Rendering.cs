@@ -154,6 +154,7 @@ namespace UnityEngine
         public bool playOnAwake = true;
         [NonSerialized] bool playing, paused;
         public bool isPlaying => playing && !paused;
+        public bool isPaused => paused;
         IEnumerable<ParticleSystem> Systems(bool withChildren) => withChildren ? go.GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
         public void Play(bool withChildren = true) { foreach (var p in Systems(withChildren)) { p.playing = true; p.paused = false; } }
         public void Pause(bool withChildren = true) { foreach (var p in Systems(withChildren)) if (p.playing) p.paused = true; }

@@ -284,11 +284,14 @@ public class CombatTests
 	[InlineData(90, 0, 0, "Gun", 20)]
 	[InlineData(90, 0, 100, "Shovel", 20)]
 	[InlineData(60, 9, 50, "Pickaxe", 38)]
-	public void ABotMarkerPlacesAPooledBot(float z, int level, int meleePercent, string weapon, int health)
+	[InlineData(60, 9, 50, "Shovel", 38, false)]
+	public void ABotMarkerPlacesAPooledBot(float z, int level, int meleePercent, string weapon, int health, bool pickaxe = true)
 	{
 		ScenePlayer p = Play();
 		LevelData data = p.scene.levelList.transform.GetChild(level).GetComponent<LevelData>();
 		data.meleeRangedBotsDistribution = meleePercent;
+		if (!pickaxe)
+			data.enemies.ForEach(e => e.GetComponent<BotEnemy>().pickaxe = null);
 		GameController.instance.currentLevel = data;
 		GameObject marker = p.scene.trackPieces.First(g => g.name == "BotPosition" && g.transform.position.z == z);
 		marker.SetActive(true);
@@ -452,7 +455,7 @@ public class CombatTests
 		Vector3 local = plank.localPosition;
 		p.Execute("swipe left");
 		p.Frames(0.3f);
-		Assert.True(plank.localPosition.x < local.x - 0.5f);
+		Assert.True(plank.localPosition.x > local.x + 0.5f);
 		Assert.NotEqual(Quaternion.identity, plank.rotation);
 		fence.SetActive(false);
 		fence.SetActive(true);

@@ -180,6 +180,11 @@ public class MenuTests
 		p.Frames(0.5f);
 		Assert.True(notices[0] == null);
 		Assert.InRange(NoticeY(notices[1]), 1f, 119f);
+		// one destroyed while sliding in lets the next start
+		UnityEngine.Object.Destroy(notices[1].gameObject);
+		Data.GroupAchievIncrement(AchievementController.BOT_KILL, 750);
+		p.Frames(0.25f);
+		Assert.InRange(NoticeY(UnityEngine.Object.FindObjectOfType<UIAchievementCompleted>()), 1f, 119f);
 		Assert.Empty(TestScene.Errors);
 	}
 

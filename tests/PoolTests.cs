@@ -105,17 +105,20 @@ public class PoolTests
 	}
 
 	[Fact]
-	public void CleanUnusedObjectsDropsTheFreeCopies()
+	public void CleanUnusedObjectsDestroysTheFreeCopiesBeyondThePooledAmount()
 	{
 		ScenePlayer p = TestScene.Build();
 		ObjectPooler pool = ObjectPooler.instance;
-		pool.willGrow = false;
-		GameObject inUse = Take(pool, p.scene.bulletPrefab);
+		GameObject[] taken = Enumerable.Range(0, pool.pooledAmount + 2).Select(i => Take(pool, p.scene.bulletPrefab)).ToArray();
+		taken[0].SetActive(false);
+		taken[^1].SetActive(false);
 
 		pool.CleanUnusedObjects();
+		Assert.True(taken[^1] == null);
+		Assert.True(taken[^2] != null);
+		pool.willGrow = false;
+		Assert.Same(taken[0], Take(pool, p.scene.bulletPrefab));
 		Assert.Null(pool.GetPooledObject(p.scene.bulletPrefab));
-		inUse.SetActive(false);
-		Assert.Same(inUse, pool.GetPooledObject(p.scene.bulletPrefab));
 		Assert.Empty(TestScene.Errors);
 	}
 

@@ -110,10 +110,9 @@ public class ShopTests
 		Assert.Empty(TestScene.Errors);
 	}
 
-	// After a start that found a save, the scene's defaults come back; on a first start the
-	// defaults are the very data in use, so nothing changes.
-	[Theory, InlineData(true, 500), InlineData(false, 1234)]
-	public void ResetDataGoesBackToTheScenesDefaults(bool hadSave, int gold)
+	// With or without a save, every reset brings the scene's defaults back.
+	[Theory, InlineData(true), InlineData(false)]
+	public void ResetDataGoesBackToTheScenesDefaults(bool hadSave)
 	{
 		string folder = TestScene.NewFolder();
 		if (hadSave)
@@ -124,9 +123,12 @@ public class ShopTests
 		TestScene.Build(folder);
 		H.Gold = 1234;
 		PlayerData.instance.ResetData();
-		Assert.Equal(gold, H.Gold);
+		Assert.Equal(500, H.Gold);
+		H.Gold = 1234;
+		PlayerData.instance.ResetData();
+		Assert.Equal(500, H.Gold);
 		TestScene.Build(folder);
-		Assert.Equal(gold, H.Gold);
+		Assert.Equal(500, H.Gold);
 		Assert.Empty(TestScene.Errors);
 	}
 
@@ -142,6 +144,8 @@ public class ShopTests
 		TestScene.Build(folder);
 		PlayerData.instance.ProcessDataFromCloud(new byte[] { 1, 2, 3 });
 		Assert.Contains(TestScene.Logs, l => l.StartsWith("Error while loading saved game"));
+		Assert.Equal(500, H.Gold);
+		PlayerData.instance.ProcessDataFromCloud(null);
 		Assert.Equal(500, H.Gold);
 		PlayerData.instance.ProcessDataFromCloud(cloud);
 		Assert.Equal(3500, H.Gold);
@@ -199,6 +203,8 @@ public class ShopTests
 		Assert.True(action.interactable);
 		p.Execute("press Skin1");
 		Assert.False(action.interactable);
+		p.Execute("press Character1");
+		Assert.NotNull(p.Find<Animator>("Cowgirl Shop(Clone)"));
 
 		TestScene.Build(folder);
 		Assert.Equal("CowboyDesert", H.GetCurrentPlayerSkinPrefab().name);
