@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static AchievementController;
 
-/// <summary>Issue 5: shooting, reload, weapon stats, bullets, bots, touches, blasts, boss, obstacles, effects.</summary>
+/// <summary>Shooting, reload, weapon stats, bullets, bots, touches, blasts, boss, obstacles, effects.</summary>
 public class CombatTests
 {
 	static PlayerController Player => PlayerController.instance;

@@ -6,7 +6,7 @@ using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The menu (issue 8): chests, achievements, levels list, sound, texts, FPS, tips.</summary>
+/// <summary>The menu: chests, achievements, levels list, sound, texts, FPS, tips.</summary>
 public class MenuTests
 {
 	static PlayerDataHelper Data => PlayerDataHelper.instance;

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Coins, bonuses, the bull charge, missions and the level end (issue 6).</summary>
+/// <summary>Coins, bonuses, the bull charge, missions and the level end.</summary>
 public class RewardsTests
 {
 	static PlayerController Player => PlayerController.instance;

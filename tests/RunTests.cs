@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The run (issue 4): new game, running, lanes, jumps, tutorial, hits, revive, pause, horseshoe, camera, followers.</summary>
+/// <summary>The run: new game, running, lanes, jumps, tutorial, hits, revive, pause, horseshoe, camera, followers.</summary>
 public class RunTests
 {
 	const float LANE = 1.5f;

@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 7: the save file and the shops (characters, weapons, mounts, hats, boosters, crystals).</summary>
+/// <summary>The save file and the shops (characters, weapons, mounts, hats, boosters, crystals).</summary>
 public class ShopTests
 {
 	static PlayerDataHelper H => PlayerDataHelper.instance;
