@@ -264,7 +264,7 @@ public class PlayerDataHelper
         // This method does not save.
         if (savedLevel.bossKilled[difficulty - 1] == false)
         {
-            int crystalsReward = difficulty == 3?2:1;
+            int crystalsReward = difficulty == PlayerData.MAX_LEVEL_DIFFICULTY?2:1;
             savedLevel.bossKilled[difficulty - 1] = true;
 
             return crystalsReward;
@@ -366,7 +366,7 @@ public class PlayerDataHelper
         var savedLevel = GetLevelSaveData(level.levelName);
 
         //if already opened all difficulties - return
-        if (savedLevel.levelDifficulty > 3)
+        if (savedLevel.levelDifficulty > PlayerData.MAX_LEVEL_DIFFICULTY)
             return false;
 
         //check if avaliable are completed
@@ -385,7 +385,7 @@ public class PlayerDataHelper
 
         // if current level not completed and difficulty of level is max available and all missions are completed
 		// or level is new and played for the first time
-		if (savedLevel.levelDifficulty <= 3 && result && level.levelDifficulty == savedLevel.levelDifficulty)
+		if (savedLevel.levelDifficulty <= PlayerData.MAX_LEVEL_DIFFICULTY && result && level.levelDifficulty == savedLevel.levelDifficulty)
         {
             Analytics.CustomEvent("missionsCompleted", new Dictionary<string, object>
                 {
@@ -607,7 +607,7 @@ public class PlayerDataHelper
 		// if unlocked we need to take price for next level, if is it on max - then 0
         if (WeaponBought(id))
         {
-            if (data.weapons[id].level >= 5)
+            if (data.weapons[id].level >= PlayerData.MAX_WEAPON_LVL)
                 return 0;
             else
                 return GetGameData.weaponInfo[id].enhancements[data.weapons[id].level + 1].priceGold + AdditionalUpgradesPrice;
@@ -624,7 +624,7 @@ public class PlayerDataHelper
 		{
             // Crystal prices follow the same level rule as the gold price but have no surcharge
             // added.
-            if (data.weapons[id].level >= 5)
+            if (data.weapons[id].level >= PlayerData.MAX_WEAPON_LVL)
                 return 0;
             else
                 return GetGameData.weaponInfo[id].enhancements[data.weapons[id].level + 1].priceCrystals;
@@ -638,19 +638,19 @@ public class PlayerDataHelper
 	{
         // levelMod lets the shop preview a neighbouring level. The clamp keeps the index within
         // the six enhancements 0..5.
-        int lvl = Mathf.Clamp(data.weapons[id].level + levelMod, 0, 5);
+        int lvl = Mathf.Clamp(data.weapons[id].level + levelMod, 0, PlayerData.MAX_WEAPON_LVL);
         return GetGameData.weaponInfo[id].enhancements[lvl].damage;
 	}
 
 	public int GetWeaponCurrentAmmo(int id, int levelMod = 0)
 	{
-	    int lvl = Mathf.Clamp(data.weapons[id].level + levelMod, 0, 5);
+	    int lvl = Mathf.Clamp(data.weapons[id].level + levelMod, 0, PlayerData.MAX_WEAPON_LVL);
 	    return GetGameData.weaponInfo[id].enhancements[lvl].ammo;	
 	}
 
 	public float GetWeaponCurrentSpeed(int id, int levelMod = 0)
 	{
-	    int lvl = Mathf.Clamp(data.weapons[id].level + levelMod, 0, 5);
+	    int lvl = Mathf.Clamp(data.weapons[id].level + levelMod, 0, PlayerData.MAX_WEAPON_LVL);
 	    return GetGameData.weaponInfo[id].enhancements[lvl].shootingSpeed;
 
 
@@ -658,7 +658,7 @@ public class PlayerDataHelper
 
 	public float GetWeaponCurrentReload(int id, int levelMod = 0)
 	{
-	    int lvl = Mathf.Clamp(data.weapons[id].level + levelMod, 0, 5);
+	    int lvl = Mathf.Clamp(data.weapons[id].level + levelMod, 0, PlayerData.MAX_WEAPON_LVL);
 	    return GetGameData.weaponInfo[id].enhancements[lvl].reloadSpeed;
 	}
 
@@ -729,7 +729,7 @@ public class PlayerDataHelper
 		if(PreviousWeaponUnlocked(id) 
             &&	Gold >= GetWeaponCurrentPriceGold(id)
 			&&  Crystals >= GetWeaponCurrentPriceCrystals(id)
-			&& 	GetWeaponLevel(id)<5
+			&& 	GetWeaponLevel(id)<PlayerData.MAX_WEAPON_LVL
             && MaxLevelOpened() >= WeaponRequiredLevel(id))
         {
             return true;
@@ -744,7 +744,7 @@ public class PlayerDataHelper
         for(int i=0;i< data.weapons.Count;i++)
         {
             if (data.weapons[i].unlocked)
-                if (data.weapons[i].level < 5)
+                if (data.weapons[i].level < PlayerData.MAX_WEAPON_LVL)
                     available.Add(i);
         }
         if (available.Count > 0)
@@ -828,7 +828,7 @@ public class PlayerDataHelper
 	{
         // If the preview would pass level 5, the modifier is dropped entirely, so the current
         // level's spawn time is shown instead of a clamped one.
-        if (data.vehicles[id].level + levelMod > 5)
+        if (data.vehicles[id].level + levelMod > PlayerData.MAX_VEHICLE_LVL)
             levelMod = 0;
         return GetGameData.mountsInfo[id].levels[data.vehicles[id].level + levelMod].spawnTime;
 	}
@@ -845,7 +845,7 @@ public class PlayerDataHelper
 
 	public int GetVehiclePriceGold(int id)
 	{
-        if (data.vehicles[id].level >= 5)
+        if (data.vehicles[id].level >= PlayerData.MAX_VEHICLE_LVL)
             return 0; // if level is too high - we returning 0
         // An unowned mount is always priced from its first level entry. An owned one is priced
         // from the next level. Levels at or above 5 cost 0.
@@ -859,7 +859,7 @@ public class PlayerDataHelper
 	}
 	public int GetVehiclePriceCrystals(int id)
 	{
-        if (data.vehicles[id].level >= 5)
+        if (data.vehicles[id].level >= PlayerData.MAX_VEHICLE_LVL)
             return 0; // if level is too high - we returning 0
         if (!data.vehicles[id].unlocked)        
             return GetGameData.mountsInfo[id].levels[0].priceCrystals;        
@@ -876,7 +876,7 @@ public class PlayerDataHelper
 	{
         // This is true for an unowned mount, or an owned mount below level 5, provided both prices
         // can be paid.
-        return (((data.vehicles[id].unlocked && data.vehicles[id].level < 5) || (!data.vehicles[id].unlocked)) &&
+        return (((data.vehicles[id].unlocked && data.vehicles[id].level < PlayerData.MAX_VEHICLE_LVL) || (!data.vehicles[id].unlocked)) &&
 			GetVehiclePriceCrystals(id) <= Crystals &&
 			GetVehiclePriceGold(id) <= Gold)
 			? true : false;
@@ -888,7 +888,7 @@ public class PlayerDataHelper
         for (int i = 0; i < data.vehicles.Count; i++)
         {
             if (data.vehicles[i].unlocked)
-                if (data.vehicles[i].level < 5)
+                if (data.vehicles[i].level < PlayerData.MAX_VEHICLE_LVL)
                     available.Add(i);
         }
         if (available.Count > 0)
@@ -1091,7 +1091,7 @@ public class PlayerDataHelper
         int index = GetBoosterItemIndex(type);
         // Boosters go up to level 6. At level 6 both prices are 0, and otherwise the price of the
         // next level is used.
-        if (data.bonuses[index].level >= 6)
+        if (data.bonuses[index].level >= PlayerData.MAX_BOOSTER_LVL)
             return 0;
         else
             return GetGameData.bonusInfo[index].bonusLevels[data.bonuses[index].level+1].priceGold;
@@ -1100,7 +1100,7 @@ public class PlayerDataHelper
 	public int GetBoosterPriceCrystals(BonusItemType type)
     {
         int index = GetBoosterItemIndex(type);
-        if (data.bonuses[index].level >= 6)
+        if (data.bonuses[index].level >= PlayerData.MAX_BOOSTER_LVL)
             return 0;
         else
             return GetGameData.bonusInfo[index].bonusLevels[data.bonuses[index].level+1].priceCrystals;
@@ -1116,7 +1116,7 @@ public class PlayerDataHelper
 	{
 		return (Gold >= GetBoosterPriceGold (type)
 			&& Crystals >= GetBoosterPriceCrystals (type) 
-			&& GetBoosterLevel (type) < 6) ?
+			&& GetBoosterLevel (type) < PlayerData.MAX_BOOSTER_LVL) ?
 			true : false;
 	}
 
@@ -1181,7 +1181,7 @@ public class PlayerDataHelper
             // WeaponLvlBoost never appears as a random upgrade, and neither does any booster that
             // has reached level 6.
             if(GetGameData.bonusInfo[i].bonusType!= BonusItemType.WeaponLvlBoost)
-                if (data.bonuses[i].level < 6)
+                if (data.bonuses[i].level < PlayerData.MAX_BOOSTER_LVL)
                     available.Add(i);
         }
         if (available.Count > 0)
@@ -1320,7 +1320,7 @@ public class PlayerDataHelper
             }
             // Passing a weapon id previews the bonus after its next upgrade by adding level+1. A
             // weapon at level 5 adds nothing.
-            if (weaponId == i && data.weapons[i].level < 5)
+            if (weaponId == i && data.weapons[i].level < PlayerData.MAX_WEAPON_LVL)
             {
                 lvlSum += data.weapons[i].level + 1;
             }
@@ -1340,7 +1340,7 @@ public class PlayerDataHelper
                 lvlSum += j;
             }
 
-            if (weaponId == i && data.weapons[i].level < 5)
+            if (weaponId == i && data.weapons[i].level < PlayerData.MAX_WEAPON_LVL)
             {
                 lvlSum += data.weapons[i].level + 1;
             }
@@ -1358,7 +1358,7 @@ public class PlayerDataHelper
             {
                 lvlSum += j;
             }
-            if (weaponId == i && data.weapons[i].level < 5)
+            if (weaponId == i && data.weapons[i].level < PlayerData.MAX_WEAPON_LVL)
             {
                 lvlSum += data.weapons[i].level + 1;
             }
@@ -1375,7 +1375,7 @@ public class PlayerDataHelper
             {
                 lvlSum += j;
             }
-            if (weaponId == i && data.weapons[i].level < 5)
+            if (weaponId == i && data.weapons[i].level < PlayerData.MAX_WEAPON_LVL)
             {
                 lvlSum += data.weapons[i].level + 1;
             }
@@ -1635,7 +1635,7 @@ public class PlayerDataHelper
         byte count_grenade = 0;
         for (int i = 0; i < data.weapons.Count;i++)
         {
-            if (data.weapons[i].unlocked && data.weapons[i].level == 5)
+            if (data.weapons[i].unlocked && data.weapons[i].level == PlayerData.MAX_WEAPON_LVL)
             {                
                 if (GetGameData.weaponInfo[i].weaponType == WeaponType.WEAPON_PISTOL)
                     ++count_pistolt;

@@ -74,7 +74,7 @@ public class PlayerShooting : MonoBehaviour
     {
         int level;
         if (maxLvl)
-            level = 5;
+            level = PlayerData.MAX_WEAPON_LVL;
         else level = PlayerDataHelper.instance.GetCurrentWeapon.level;
 
         ammoTotal = PlayerDataHelper.instance.GetWeaponTotalAmmo(level);
