@@ -398,7 +398,7 @@ public class BotEnemy : MonoBehaviour {
                     {
                         playerMovement.HitObstacle(obstaclePosition, DeathAnimation.Smash, ObstacleType.Bot);
 
-                        botSounds.PlayRandom("PlayerHit");
+                        botSounds.PlayRandom(RandomizedSound.ENEMY_PLAYER_HIT);
                     }
                 }
             }
@@ -419,7 +419,7 @@ public class BotEnemy : MonoBehaviour {
         if (health <= 0) {
             Die();
         } else {
-            botSounds.PlayRandom("BulletHit");
+            botSounds.PlayRandom(RandomizedSound.ENEMY_BULLET_HIT);
         }
     }
 
@@ -436,7 +436,7 @@ public class BotEnemy : MonoBehaviour {
 
         MissionController.instance.missionsProgress.noKills = false;
 
-        botSounds.PlayRandom("EnemyDeath");
+        botSounds.PlayRandom(RandomizedSound.ENEMY_DEATH);
 
         // crystalDropChance is a percentage on a 0-100 roll, so 0.5 with multiplier 2 gives a 1%
         // chance.
@@ -520,7 +520,7 @@ public class BotEnemy : MonoBehaviour {
                 origin = rig.position;
 
                 if (botAgressive) {
-                    botSounds.PlayRandom("EnemyAgressive");
+                    botSounds.PlayRandom(RandomizedSound.ENEMY_AGRESSIVE);
 
                     // An aggressive bot moves at most one lane toward the player, and only if the
                     // earlier movability check allowed it.
@@ -546,7 +546,7 @@ public class BotEnemy : MonoBehaviour {
                         anim.SetTrigger ("BotPrepareAttack");
                     }
                 } else {
-                    botSounds.PlayRandom("EnemyScared");
+                    botSounds.PlayRandom(RandomizedSound.ENEMY_SCARED);
 
                     anim.SetTrigger("BotScared");
                 }
@@ -563,7 +563,7 @@ public class BotEnemy : MonoBehaviour {
                 // reached only with a gun.
                 gunShot.Play();
 
-                botSounds.PlayRandom("EnemyShoot");
+                botSounds.PlayRandom(RandomizedSound.ENEMY_SHOOT);
 
                 botAttacked = true;
 

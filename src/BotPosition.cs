@@ -14,9 +14,8 @@ public class BotPosition : MonoBehaviour {
 
         if(ranged && melee)
         {
-            // The cast assumes enum value 0 is ranged and 1 is melee; a roll below the level's
-            // distribution gives melee, e.g. 30 means about 30% melee.
-            enemyType = (EnemyType)(Random.Range(0, 100) >= GameController.instance.currentLevel.meleeRangedBotsDistribution ? 0 : 1);
+            // A roll below the level's distribution gives melee, e.g. 30 means about 30% melee.
+            enemyType = Random.Range(0, 100) >= GameController.instance.currentLevel.meleeRangedBotsDistribution ? EnemyType.ENEMY_RANGED : EnemyType.ENEMY_MELEE;
         }
         else if (ranged)
         {
@@ -34,9 +33,8 @@ public class BotPosition : MonoBehaviour {
 
         BotEnemy bot = enemyGameObject.GetComponent<BotEnemy>();
 
-        // Lane index from x with the same 1.5 width as BotEnemy.MoveScale, e.g. x = -1.5 gives
-        // lane -1.
-        bot.position = Mathf.RoundToInt(transform.position.x / 1.5f);
+        // Lane index from x with the bot's lane width, e.g. x = -1.5 gives lane -1.
+        bot.position = Mathf.RoundToInt(transform.position.x / bot.MoveScale);
         // Runs while the bot is still inactive, so the raycast uses its new position before it
         // starts moving.
         bot.CheckMovablePositions();

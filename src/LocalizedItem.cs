@@ -32,9 +32,9 @@ public class LocalizedItem : MonoBehaviour
 		char[] charString = localizationContent.ToCharArray();
 		for (int i=0; i<charString.Length; i++)
 		{
-			if (charString[i] == ' ' && i > 0 && charString[i-1] != '+' && charString[i-1] != ' ')
+			if (charString[i] == ' ' && i > 0 && charString[i-1] != stringSeparator && charString[i-1] != ' ')
 			{
-				charString[i] = '+';
+				charString[i] = stringSeparator;
 			}
 		}
 		
