@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class Bullet : MonoBehaviour {
 
-    const float MAX_X_SPEED = 50;
+    const float MAX_ANGULAR_SPEED = 50;
 
     public int damage = 20;
 
@@ -107,8 +107,7 @@ public class Bullet : MonoBehaviour {
     }
 
     public void SetBullet(Vector3 bulletSpeed, Vector3 angularVel, int bulletDamage, float bulletZLimit, bool player, bool expl, bool through = false, float dmgMod = 1) {
-        // MAX_X_SPEED here caps angular velocity, not x speed.
-        rig.maxAngularVelocity = MAX_X_SPEED;
+        rig.maxAngularVelocity = MAX_ANGULAR_SPEED;
 
         speed = bulletSpeed;
 

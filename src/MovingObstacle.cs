@@ -15,7 +15,7 @@ public class MovingObstacle : MonoBehaviour {
     bool paused;
 
     Vector3 startPos;
-    float k;
+    float pushRate;
 
     void Awake()
     {
@@ -63,9 +63,9 @@ public class MovingObstacle : MonoBehaviour {
 
             // The push rate grows the farther this piece is from the parent compared with the
             // player, times 50; it also sets the spin speed.
-            k = (Vector3.Distance(transform.position, transform.parent.position) / Vector3.Distance(other.transform.position , transform.parent.position))  * 50;
+            pushRate = (Vector3.Distance(transform.position, transform.parent.position) / Vector3.Distance(other.transform.position , transform.parent.position))  * 50;
 
-            rotationSpeed.z = -k;
+            rotationSpeed.z = -pushRate;
 
         }
     }
@@ -74,7 +74,7 @@ public class MovingObstacle : MonoBehaviour {
     {
         if (moving && !paused)
         {
-            transform.position += (startPos - transform.parent.position).normalized * GameController.instance.PlayerSpeed * Time.deltaTime * k;
+            transform.position += (startPos - transform.parent.position).normalized * GameController.instance.PlayerSpeed * Time.deltaTime * pushRate;
             // Keeps the local height fixed so the knocked piece slides without rising or sinking.
             transform.localPosition = new Vector3(transform.localPosition.x, initialPosition.y, transform.localPosition.z);
 
