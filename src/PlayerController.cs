@@ -143,7 +143,7 @@ public class PlayerController : MonoBehaviour {
         bullKillCount += count;
         // The fill drains as kills build up: 10 of 20 kills gives 1 - 0.5 = 0.5, and at 20 or more
         // it reaches 0 and stays clamped there.
-        bullFillImage.fillAmount = 1 - Mathf.Clamp((float)bullKillCount / (float)BULL_KILL_NEEDED, 0, 1);
+        bullFillImage.fillAmount = 1 - Mathf.Clamp((float)bullKillCount / BULL_KILL_NEEDED, 0, 1);
         if (bullKillCount >= BULL_KILL_NEEDED)
         {
             // Capping the count keeps the fill at 0 and stops extra kills from piling up past the
@@ -200,10 +200,10 @@ public class PlayerController : MonoBehaviour {
 		Transform hslot = player.GetComponent<CharacterSlots>().hatSlot;
 		GameObject hatPrefab = PlayerDataHelper.instance.GetHatPrefab(PlayerDataHelper.instance.CheckIfHatRandom(PlayerDataHelper.instance.GetCurrentHatId));
 		if (hatPrefab != null) {
-			GameObject hat = (GameObject)Instantiate (hatPrefab, hslot.position, hslot.rotation);
+			GameObject hat = Instantiate (hatPrefab, hslot.position, hslot.rotation);
 			hat.transform.SetParent (hslot);
 		}
-		GameObject weapon = (GameObject)Instantiate (PlayerDataHelper.instance.GetWeaponPrefab(PlayerDataHelper.instance.GetCurrentWeaponId),wslot.position, wslot.rotation);
+		GameObject weapon = Instantiate (PlayerDataHelper.instance.GetWeaponPrefab(PlayerDataHelper.instance.GetCurrentWeaponId),wslot.position, wslot.rotation);
 		weapon.transform.SetParent (wslot);
 		playerMovement = GetComponent<PlayerMovement> ();
 		playerShooting = GetComponent<PlayerShooting> ();

@@ -1053,7 +1053,7 @@ public class PlayerDataHelper
         {
             // This compares by reference, so only the exact object taken from data.hats is
             // unlocked, not another hat with the same name.
-            if ((object)hatToUnlock == (object)data.hats[i])
+            if (hatToUnlock == data.hats[i])
                 data.hats[i].Unlock();
         }
         CheckHatAchievementProgress();

@@ -91,7 +91,7 @@ public class PlayerMovement : MonoBehaviour
 
         anim = GetComponentInChildren<Animator>();
 
-        horse = (GameObject)Instantiate(
+        horse = Instantiate(
             PlayerDataHelper.instance.GetMountPrefab(PlayerDataHelper.instance.GetCurrentVehicleId), 
             transform.position, 
             transform.rotation);

@@ -193,7 +193,7 @@ public class UICharactersTab : MonoBehaviour
         }
 
         /// We instantiate the character
-        character = (GameObject)Instantiate(PlayerDataHelper.instance.GetPlayerShopSkinPrefab(pId, sId), loadPos, Quaternion.Euler(rotation));
+        character = Instantiate(PlayerDataHelper.instance.GetPlayerShopSkinPrefab(pId, sId), loadPos, Quaternion.Euler(rotation));
 
         /// We equip the hat
         if (hatId != -1)
@@ -205,7 +205,7 @@ public class UICharactersTab : MonoBehaviour
 
             if (hatPrefab != null)
             {
-                GameObject hat = (GameObject) Instantiate(hatPrefab, hatSlot.position, hatSlot.rotation);
+                GameObject hat = Instantiate(hatPrefab, hatSlot.position, hatSlot.rotation);
                 hat.transform.SetParent(hatSlot);
             }
         }
@@ -218,7 +218,7 @@ public class UICharactersTab : MonoBehaviour
 
         Transform weaponSlot = character.GetComponent<CharacterSlots>().weaponSlot;
 
-        GameObject weapon = (GameObject)Instantiate(PlayerDataHelper.instance.GetWeaponPrefab(weaponId), weaponSlot.position, weaponSlot.rotation);
+        GameObject weapon = Instantiate(PlayerDataHelper.instance.GetWeaponPrefab(weaponId), weaponSlot.position, weaponSlot.rotation);
         weapon.transform.SetParent(weaponSlot);
 
         Animator anim = character.GetComponent<Animator>();
