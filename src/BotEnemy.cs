@@ -174,19 +174,17 @@ public class BotEnemy : MonoBehaviour {
             ray.direction = transform.right;
 
             RaycastHit hit;
+            float distance = MoveScale;
+
+            int mask = LayerMask.GetMask("Shootable");
+
+            if (Physics.Raycast(ray, out hit, distance, mask))
             {
-                float distance = MoveScale;
-
-                int mask = LayerMask.GetMask("Shootable");
-
-                if (Physics.Raycast(ray, out hit, distance, mask))
-                {
-                    canMoveLeft = false;
-                }
-                else
-                {
-                    canMoveLeft = true;
-                }
+                canMoveLeft = false;
+            }
+            else
+            {
+                canMoveLeft = true;
             }
         }
 
@@ -203,19 +201,17 @@ public class BotEnemy : MonoBehaviour {
             ray.direction = -transform.right;
 
             RaycastHit hit;
+            float distance = MoveScale;
+
+            int mask = LayerMask.GetMask("Shootable");
+
+            if (Physics.Raycast(ray, out hit, distance, mask))
             {
-                float distance = MoveScale;
-
-                int mask = LayerMask.GetMask("Shootable");
-
-                if (Physics.Raycast(ray, out hit, distance, mask))
-                {
-                    canMoveRight = false;
-                }
-                else
-                {
-                    canMoveRight = true;
-                }
+                canMoveRight = false;
+            }
+            else
+            {
+                canMoveRight = true;
             }
         }
     }

@@ -125,8 +125,7 @@ public class PlayerInput : MonoBehaviour {
 		// Every active touch is checked, not just the first one, so any finger resting on UI
 		// blocks a new swipe.
 		foreach (Touch touch in Input.touches) {
-			int idx = touch.fingerId;
-			if(EventSystem.current.IsPointerOverGameObject(idx)){
+			if(EventSystem.current.IsPointerOverGameObject(touch.fingerId)){
 				pointerOn = true;
 				break;
 			}

@@ -154,8 +154,7 @@ public class PlayerMovement : MonoBehaviour
 	{
 		if (!bullDust) 
 		{
-			GameObject bullDustObject;
-			bullDustObject = Instantiate (bullDustParticle, transform.position + Vector3.up * 0.7f, transform.rotation);
+			GameObject bullDustObject = Instantiate (bullDustParticle, transform.position + Vector3.up * 0.7f, transform.rotation);
 			bullDustObject.transform.SetParent (transform);
 			bullDust = bullDustObject.GetComponent<ParticleSystem>();
 			bullDust.Stop ();
@@ -373,9 +372,7 @@ public class PlayerMovement : MonoBehaviour
 
     void Update()
     {
-        GameState gameState = GameController.instance.gameState;
-
-        if (gameState != GameState.STATE_PLAYING)
+        if (GameController.instance.gameState != GameState.STATE_PLAYING)
             return;
 
         // A buffered jump fires only while grounded and after the post-landing delay has passed.
@@ -518,9 +515,7 @@ public class PlayerMovement : MonoBehaviour
 
     void FixedUpdate()
     {
-        GameState gameState = GameController.instance.gameState;
-
-        if (gameState != GameState.STATE_PLAYING)
+        if (GameController.instance.gameState != GameState.STATE_PLAYING)
             return;
 
         if (justJumped > 0)

@@ -96,9 +96,7 @@ public class PlayerShooting : MonoBehaviour
 
     void Update()
     {
-        GameState gameState = GameController.instance.gameState;
-
-        if (gameState != GameState.STATE_PLAYING)
+        if (GameController.instance.gameState != GameState.STATE_PLAYING)
             return;
 
         if (!shootReady)
